@@ -63,7 +63,9 @@ namespace GARMENIA.MMS
 
         public void DeleteSlide(int slideId)
         {
-
+            SmilSlideAttachment attachmentToDelete = slideAttachmentList.FirstOrDefault(item => item.Id == slideId);
+            DeleteSlideAttachment(slideId);
+            slideList.RemoveAll(item => item.FileNameSmil == attachmentToDelete.smilAttachmnetFileName);
         }
         #endregion
 

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using GARMENIA.WebService;
+using static GARMENIA.WebService;
 
 namespace GARMENIA
 {

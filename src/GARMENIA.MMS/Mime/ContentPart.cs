@@ -4,6 +4,7 @@ using System.Text;
 using System.IO;
 
 using GARMENIA.MMS.Enums;
+using GARMENIA.MMS.Smil.Codecs;
 using GARMENIA.MMS.Utils;
 
 namespace GARMENIA.MMS.Mime
@@ -100,6 +101,10 @@ namespace GARMENIA.MMS.Mime
                     body = Encoding.ASCII.GetString(Content);
                     break;
 
+                case ETransferEncodingTypes.QuotedPrintable:
+                    body = new QuotedPrintable().Encode(Content);
+                    break;
+
                 default:
                     body = Encoding.Default.GetString(Content);
                     break;
@@ -126,6 +131,10 @@ namespace GARMENIA.MMS.Mime
                 {
                     case ETransferEncodingTypes.SevenBit:
                         results.AppendLine("Content-Transfer-Encoding: 7bit");
+                        break;
+
+                    case ETransferEncodingTypes.QuotedPrintable:
+                        results.AppendLine("Content-Transfer-Encoding: quoted-printable");
                         break;
 
                     case ETransferEncodingTypes.Base64:

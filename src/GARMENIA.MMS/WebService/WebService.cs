@@ -169,7 +169,7 @@ namespace GARMENIA
 
                     var date = default(DateTime);
                     var rawDate = xmlReturn.SelectSingleNode("date").InnerText;
-                    var parsed = !string.IsNullOrEmpty(rawCode) && DateTime.TryParseExact(rawDate, "yyyy-MM-dd HH:mm:ss", DateTimeFormatInfo.InvariantInfo, DateTimeStyles.None, out date);
+                    var parsed = !string.IsNullOrEmpty(rawDate) && DateTime.TryParseExact(rawDate, "yyyy-MM-dd HH:mm:ss", DateTimeFormatInfo.InvariantInfo, DateTimeStyles.None, out date);
 
                     m_GetStatusReplies[index++] = new GetStatusReplyReturn(status, code, parsed ? (DateTime?)date : null);
                 }

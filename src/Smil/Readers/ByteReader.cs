@@ -135,7 +135,6 @@ namespace GARMENIA.MMS.Smil.Readers
 					if (!eatEncountered)
 					{
 						this.UnGet();
-						this.UnGet();
 					}
 					else
 					{

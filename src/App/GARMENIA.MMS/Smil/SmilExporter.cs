@@ -53,7 +53,7 @@ namespace GARMENIA.MMS.Smil
                 XmlElement imageNode = GetMediaElement(xDoc, "image", slide.Image, slideIndex);
                 if (imageNode != null)
                     parNode.AppendChild(imageNode);
-                XmlElement voicetNode = GetMediaElement(xDoc, "sound", slide.Image, slideIndex);
+                XmlElement voicetNode = GetMediaElement(xDoc, "text", slide.Text, slideIndex);
                 if (voicetNode != null)
                     parNode.AppendChild(voicetNode);
 

@@ -297,7 +297,12 @@ namespace GARMENIA.MMS.Smil.Codecs
 					{   
 						// Don't consider '=' as a quoted character when there is a CRLF after '=' sign.
                         byte currentValue = reader.GetNext();
-						if (currentValue == '=' && !reader.CRLFExists(true) &&!reader.Eof)
+						if (currentValue == '=' && reader.CRLFExists(true))
+						{
+							// Soft line break: '=' and its CRLF are removed.
+							continue;
+						}
+						if (currentValue == '=' && !reader.Eof)
 						{
 							byte one = reader.GetNext();
 							if (!reader.Eof)
