@@ -75,6 +75,29 @@ namespace GARMENIA.MMS.Tests
             Assert.Null(returned.MessageIds);
             Assert.False(m_Service.OpenSession());
             Assert.Null(m_Service.GetAccountInfo());
+            Assert.Null(m_Service.GetStatus("1"));
+        }
+
+        [Fact]
+        public void ConcurrentSendsKeepTheirOwnCredentials()
+        {
+            var refused = 0;
+            var wrong = new Thread(() =>
+            {
+                for (var i = 0; i < 50; i++)
+                {
+                    try { Message("Wrong", Own).Send("user", "wrong"); }
+                    catch (Exception) { Interlocked.Increment(ref refused); }
+                }
+            });
+            wrong.Start();
+            try
+            {
+                for (var i = 0; i < 50; i++)
+                    Assert.Single(Message("Right", Own).Send("user", "secret").MessageIds);
+            }
+            finally { wrong.Join(); }
+            Assert.Equal(50, refused);
         }
 
         [Fact]

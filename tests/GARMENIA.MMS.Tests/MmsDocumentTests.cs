@@ -65,6 +65,7 @@ namespace GARMENIA.MMS.Tests
             Assert.Contains("<typ:binaryContent>" + Convert.ToBase64String(m_Image) + "</typ:binaryContent>", text);
             Assert.Contains("<typ:mimeSubType>png</typ:mimeSubType>", text);
             Assert.Contains("<typ:filename>caption.txt</typ:filename>", text);
+            Assert.Contains("<typ:size>" + m_Text.Length + "</typ:size>", text);
             Assert.Contains("<typ:binaryContent>" + Convert.ToBase64String(m_Text) + "</typ:binaryContent>", text);
             Assert.Contains("<typ:mimeSubType>plain</typ:mimeSubType>", text);
             Assert.Contains("<typ:slide duration=\"2000\"><typ:imageObject>", text);

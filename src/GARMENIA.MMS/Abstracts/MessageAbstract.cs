@@ -49,39 +49,54 @@ namespace GARMENIA
 
         public T Send(Uri serviceUri, String username, String password)
         {
-            WebService.Instance.ServiceUri = serviceUri;
-            WebService.Instance.Username = username;
-            WebService.Instance.Password = password;
-            return WebService.Instance.SendMessage(this) as T;
+            lock (WebService.Instance)
+            {
+                WebService.Instance.ServiceUri = serviceUri;
+                WebService.Instance.Username = username;
+                WebService.Instance.Password = password;
+                return WebService.Instance.SendMessage(this) as T;
+            }
         }
 
         public T Send(Uri serviceUri, WebService.AuthMethodType authMethod, String username, String password)
         {
-            WebService.Instance.ServiceUri = serviceUri;
-            WebService.Instance.AuthMethod = authMethod;
-            WebService.Instance.Username = username;
-            WebService.Instance.Password = password;
-            return WebService.Instance.SendMessage(this) as T;
+            lock (WebService.Instance)
+            {
+                WebService.Instance.ServiceUri = serviceUri;
+                WebService.Instance.AuthMethod = authMethod;
+                WebService.Instance.Username = username;
+                WebService.Instance.Password = password;
+                return WebService.Instance.SendMessage(this) as T;
+            }
         }
 
         public T Send(WebService.AuthMethodType authMethod, String username, String password)
         {
-            WebService.Instance.AuthMethod = authMethod;
-            WebService.Instance.Username = username;
-            WebService.Instance.Password = password;
-            return WebService.Instance.SendMessage(this) as T;
+            lock (WebService.Instance)
+            {
+                WebService.Instance.AuthMethod = authMethod;
+                WebService.Instance.Username = username;
+                WebService.Instance.Password = password;
+                return WebService.Instance.SendMessage(this) as T;
+            }
         }
 
         public T Send(String username, String password)
         {
-            WebService.Instance.Username = username;
-            WebService.Instance.Password = password;
-            return WebService.Instance.SendMessage(this) as T;
+            lock (WebService.Instance)
+            {
+                WebService.Instance.Username = username;
+                WebService.Instance.Password = password;
+                return WebService.Instance.SendMessage(this) as T;
+            }
         }
 
         public T Send()
         {
-            return WebService.Instance.SendMessage(this) as T;
+            lock (WebService.Instance)
+            {
+                return WebService.Instance.SendMessage(this) as T;
+            }
         }
 
         #endregion

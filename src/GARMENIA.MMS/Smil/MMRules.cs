@@ -26,10 +26,12 @@ namespace GARMENIA.MMS.Smil
             {
                 using (MemoryStream originalImage = new MemoryStream(original))
                 {
-                    Bitmap newImage = new Bitmap(Bitmap.FromStream(originalImage, false, true),
-                        new Size(width, height));
-
-                    newImage.Save(stream, format);
+                    using (Image sourceImage = Bitmap.FromStream(originalImage, false, true))
+                    using (Bitmap newImage = new Bitmap(sourceImage,
+                        new Size(width, height)))
+                    {
+                        newImage.Save(stream, format);
+                    }
                 }
 
                 return stream.ToArray();

@@ -491,7 +491,7 @@ namespace GARMENIA
         public GetStatusReplyReturn GetStatus(String messageId)
         {
             var getStatusReply = GetStatus(new[] { messageId });
-            return getStatusReply == null ? null : getStatusReply.GetStatusReplies[0];
+            return getStatusReply == null || getStatusReply.GetStatusReplies == null || getStatusReply.GetStatusReplies.Length == 0 ? null : getStatusReply.GetStatusReplies[0];
         }
 
         public GetMessageReply GetMessage()

@@ -187,7 +187,7 @@ namespace GARMENIA.MMS.Smil
                     string binaryDataImage = Convert.ToBase64String(slide.Image.Data, Base64FormattingOptions.None);
                     result.Append("<typ:imageObject>\r\n" +
                                         "                                        <typ:filename>" + SecurityElement.Escape(slide.Image.FileName) + "</typ:filename>\r\n" +
-                                        "                                        <typ:size>" + slide.DataLength.ToString() + "</typ:size>\r\n" +
+                                        "                                        <typ:size>" + slide.Image.Data.Length.ToString() + "</typ:size>\r\n" +
                                         "                                        <typ:binaryContent>" + binaryDataImage + "</typ:binaryContent> \r\n" +
                                         "                                        <typ:mimeSubType>" + SecurityElement.Escape(slide.Image.MimeType.Split(new string[] { "/" }, StringSplitOptions.None)[1]) + "</typ:mimeSubType>\r\n" +
                                     "                                    </typ:imageObject>\r\n" +
@@ -199,7 +199,7 @@ namespace GARMENIA.MMS.Smil
                     string binaryDataImage = Convert.ToBase64String(slide.Text.Data, Base64FormattingOptions.None);
                     result.Append("<typ:textObject >\r\n" +
                                         "                                        <typ:filename>" + SecurityElement.Escape(slide.Text.FileName) + "</typ:filename>\r\n" +
-                                        "                                        <typ:size>" + slide.DataLength.ToString() + "</typ:size>\r\n" +
+                                        "                                        <typ:size>" + slide.Text.Data.Length.ToString() + "</typ:size>\r\n" +
                                         "                                        <typ:binaryContent>" + binaryDataImage + "</typ:binaryContent> \r\n" +
                                         "                                        <typ:mimeSubType>" + SecurityElement.Escape(slide.Text.MimeType.Split(new string[] { "/" }, StringSplitOptions.None)[1]) + "</typ:mimeSubType>\r\n" +
                                     "                                    </typ:textObject >\r\n" +
