@@ -40,7 +40,6 @@ namespace GARMENIA.Examples
                     LayoutTemplate = SlideLayoutTeamplate.ImageOnly,
                     Width = 176,
                     Height = 144,
-                    DataLength = image.Length,
                     Image = new MediaData { FileName = name, MimeType = mimeType, Data = image, SlideIndex = document.Slides.Count }
                 });
                 message.AddAttachment(name, mimeType, ETransferEncodingTypes.Base64WithBreaks, image);

@@ -21,7 +21,6 @@ namespace GARMENIA.MMS.Tests
                 LayoutTemplate = SlideLayoutTeamplate.HorizontalSplitImageAtTop,
                 Width = 176,
                 Height = 144,
-                DataLength = m_Image.Length,
                 Image = new MediaData { FileName = "photo.png", MimeType = "image/png", Data = m_Image },
                 Text = new MediaData { FileName = "caption.txt", MimeType = "text/plain", Data = m_Text, SlideIndex = 0 }
             });
