@@ -396,17 +396,17 @@ namespace GARMENIA.MMS
         {
             StringBuilder aveaMMSText = new StringBuilder();
 
-            foreach (var t in this.slideList)
+            foreach (var slide in this.slideList)
             {
-                byte[] bytes = File.ReadAllBytes(t.FileNameFull);
-                string vds = GetVideoMimeSubType(Path.GetExtension(t.FileNameFull));
-                aveaMMSText.Append("<typ:slide duration=\"" + t.Duration + "\">\r\n" +
+                byte[] bytes = File.ReadAllBytes(slide.FileNameFull);
+                string videoMimeSubType = GetVideoMimeSubType(Path.GetExtension(slide.FileNameFull));
+                aveaMMSText.Append("<typ:slide duration=\"" + slide.Duration + "\">\r\n" +
 
                                             "                                    <typ:videoObject>\r\n" +
-                                                "                                        <typ:filename>" + Path.GetFileName(t.FileNameFull) + "</typ:filename>\r\n" +
+                                                "                                        <typ:filename>" + Path.GetFileName(slide.FileNameFull) + "</typ:filename>\r\n" +
                                                 "                                        <typ:size>" + bytes.Length + "</typ:size>\r\n" +
                                                 "                                        <typ:binaryContent>" + Convert.ToBase64String(bytes, Base64FormattingOptions.None) + "</typ:binaryContent> \r\n" +
-                                                "                                        <typ:mimeSubType>" + vds + "</typ:mimeSubType>\r\n" +
+                                                "                                        <typ:mimeSubType>" + videoMimeSubType + "</typ:mimeSubType>\r\n" +
                                             "                                    </typ:videoObject>\r\n" +
 
                                         "                                </typ:slide>");

@@ -5,7 +5,7 @@ using System;
 using System.Security;
 namespace GARMENIA.MMS.Smil
 {
-    // <summary>
+    /// <summary>
     /// Smil Composition class
     /// </summary>
     
@@ -53,9 +53,9 @@ namespace GARMENIA.MMS.Smil
                 XmlElement imageNode = GetMediaElement(xDoc, "image", slide.Image, slideIndex);
                 if (imageNode != null)
                     parNode.AppendChild(imageNode);
-                XmlElement voicetNode = GetMediaElement(xDoc, "text", slide.Text, slideIndex);
-                if (voicetNode != null)
-                    parNode.AppendChild(voicetNode);
+                XmlElement textNode = GetMediaElement(xDoc, "text", slide.Text, slideIndex);
+                if (textNode != null)
+                    parNode.AppendChild(textNode);
 
                 bodyNode.AppendChild(parNode);
                 slideIndex++;
@@ -111,7 +111,7 @@ namespace GARMENIA.MMS.Smil
             return result;
 
         }
-        private XmlElement GetRegion(XmlDocument doc, string id, string top, string left, string heigt, string width)
+        private XmlElement GetRegion(XmlDocument doc, string id, string top, string left, string height, string width)
         {
             XmlElement result = doc.CreateElement("region");
             XmlAttribute att = doc.CreateAttribute("id");
@@ -124,7 +124,7 @@ namespace GARMENIA.MMS.Smil
             att.Value = left;
             result.Attributes.Append(att);
             att = doc.CreateAttribute("height");
-            att.Value = heigt;
+            att.Value = height;
             result.Attributes.Append(att);
             att = doc.CreateAttribute("width");
             att.Value = width;
@@ -143,7 +143,7 @@ namespace GARMENIA.MMS.Smil
         /// <param name="media">Media data</param>
         /// <param name="mediaType">Type of media with the following values:image,text</param>
         /// <returns></returns>
-        private XmlElement GetMediaElement(XmlDocument doc, string mediaType, GARMENIA.App.Client.MMS.Web.UI.MediaData media, int slideIndex)
+        private XmlElement GetMediaElement(XmlDocument doc, string mediaType, MediaData media, int slideIndex)
         {
             if (mediaType.Equals("image"))
             {
@@ -196,11 +196,11 @@ namespace GARMENIA.MMS.Smil
                 }
                 if (slide.Text != null)
                 {
-                    string binaryDataImage = Convert.ToBase64String(slide.Text.Data, Base64FormattingOptions.None);
+                    string binaryDataText = Convert.ToBase64String(slide.Text.Data, Base64FormattingOptions.None);
                     result.Append("<typ:textObject >\r\n" +
                                         "                                        <typ:filename>" + SecurityElement.Escape(slide.Text.FileName) + "</typ:filename>\r\n" +
                                         "                                        <typ:size>" + slide.Text.Data.Length.ToString() + "</typ:size>\r\n" +
-                                        "                                        <typ:binaryContent>" + binaryDataImage + "</typ:binaryContent> \r\n" +
+                                        "                                        <typ:binaryContent>" + binaryDataText + "</typ:binaryContent> \r\n" +
                                         "                                        <typ:mimeSubType>" + SecurityElement.Escape(slide.Text.MimeType.Split(new string[] { "/" }, StringSplitOptions.None)[1]) + "</typ:mimeSubType>\r\n" +
                                     "                                    </typ:textObject >\r\n" +
                                     "                                    "

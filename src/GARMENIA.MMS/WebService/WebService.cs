@@ -452,8 +452,8 @@ namespace GARMENIA
             if (xmlSubmitBody == null)
                 return null;
 
-            var xmlOpenSession = xmlPacket.CreateElement("getAccountInfo");
-            xmlSubmitBody.AppendChild(xmlOpenSession);
+            var xmlGetAccountInfo = xmlPacket.CreateElement("getAccountInfo");
+            xmlSubmitBody.AppendChild(xmlGetAccountInfo);
 
             var reply = new GetAccountInfoReply(GetWebClient().UploadString(ServiceUri, xmlPacket.OuterXml));
             if (reply.PacketType == PacketReplyType.Error)
@@ -472,11 +472,11 @@ namespace GARMENIA
             if (xmlSubmitBody == null)
                 return null;
 
-            var xmlOpenSession = xmlPacket.CreateElement("getStatus");
-            xmlSubmitBody.AppendChild(xmlOpenSession);
+            var xmlGetStatus = xmlPacket.CreateElement("getStatus");
+            xmlSubmitBody.AppendChild(xmlGetStatus);
 
             var xmlMessageIds = xmlPacket.CreateElement("msgIdList");
-            xmlOpenSession.AppendChild(xmlMessageIds);
+            xmlGetStatus.AppendChild(xmlMessageIds);
 
             foreach (var messageId in messageIds)
             {
@@ -504,8 +504,8 @@ namespace GARMENIA
             if (xmlSubmitBody == null)
                 return null;
 
-            var xmlOpenSession = xmlPacket.CreateElement("getMessage");
-            xmlSubmitBody.AppendChild(xmlOpenSession);
+            var xmlGetMessage = xmlPacket.CreateElement("getMessage");
+            xmlSubmitBody.AppendChild(xmlGetMessage);
 
             var reply = new GetMessageReply(GetWebClient().UploadString(ServiceUri, xmlPacket.OuterXml));
             if (reply.PacketType == PacketReplyType.Error)
@@ -524,8 +524,8 @@ namespace GARMENIA
             if (xmlSubmitBody == null)
                 return null;
 
-            var xmlOpenSession = xmlPacket.CreateElement("moveNextMessage");
-            xmlSubmitBody.AppendChild(xmlOpenSession);
+            var xmlMoveNextMessage = xmlPacket.CreateElement("moveNextMessage");
+            xmlSubmitBody.AppendChild(xmlMoveNextMessage);
 
             var reply = new PacketReply(GetWebClient().UploadString(ServiceUri, xmlPacket.OuterXml));
             if (reply.PacketType == PacketReplyType.Error)
