@@ -216,7 +216,7 @@ namespace GARMENIA.MMS
         private string AddSlideAttachment(string fileFullPath, int slideCounter)
         {
             string mimeType = FindFileMimeType(fileFullPath);
-            GARMENIA.MMS.Enums.ETransferEncodingTypes encodingType = FindFileEncodingType(fileFullPath);
+            ETransferEncodingTypes encodingType = FindFileEncodingType(fileFullPath);
 
             ContentPart smilAttachmentData = BuildSlideContentPart(fileFullPath, mimeType, encodingType, SlideCounter);
 
@@ -291,8 +291,6 @@ namespace GARMENIA.MMS
             string fileExt = fileFullPath.Substring(fileFullPath.LastIndexOf('.') + 1);
             string attachmentFilename = string.Empty;
 
-            Multipart smilAttachment = new Multipart("Smil");
-
             switch (fileExt.ToLower())
             {
                 //an image
@@ -325,12 +323,10 @@ namespace GARMENIA.MMS
                     throw new Exception("file type not supported");
             }
 
-            ContentPart smilAttachmentData = new ContentPart(mimeType + "; name=" + attachmentFilename,
-                                                                      attachmentFilename,
-                                                                      transferEncodingType,
-                                                                      fileByteArray) { Filename = attachmentFilename };
-
-            return smilAttachmentData;
+            return new ContentPart(mimeType + "; name=" + attachmentFilename,
+                                   attachmentFilename,
+                                   transferEncodingType,
+                                   fileByteArray) { Filename = attachmentFilename };
         }
 
         private string FindFileMimeType(string fileFullPath)
@@ -372,7 +368,7 @@ namespace GARMENIA.MMS
         {
             string smilText = createSmilText(slideList);
 
-            if (smilText == null || string.IsNullOrEmpty(smilText))
+            if (string.IsNullOrEmpty(smilText))
             {
                 return string.Empty;
             }
@@ -445,6 +441,6 @@ namespace GARMENIA.MMS
         public string smilAttachmnetFileName { get; set; }
         public string MimeType { get; set; }
         public ETransferEncodingTypes EncodingType { get; set; }
-        public GARMENIA.MMS.Mime.ContentPart AttachmentContent { get; set; }
+        public ContentPart AttachmentContent { get; set; }
     }
 }

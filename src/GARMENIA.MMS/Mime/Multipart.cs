@@ -133,7 +133,7 @@ namespace GARMENIA.MMS.Mime
 
                 if (body.Length > 1024000)
                 {
-                    throw new System.ApplicationException("Mesaj Çok Büyük. Bir MMS Toplam 1 MB olabilir. Ortalama 25 sn. lik Bir Video Süresine Karşılık Gelir...");
+                    throw new ApplicationException("Mesaj Çok Büyük. Bir MMS Toplam 1 MB olabilir. Ortalama 25 sn. lik Bir Video Süresine Karşılık Gelir...");
                 }
 
                 for (int i = 0; i < LinesAfterHeaders; i++)

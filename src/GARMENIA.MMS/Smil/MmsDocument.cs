@@ -13,16 +13,12 @@ namespace GARMENIA.MMS.Smil
 
         public string ToSmil()
         {
-            SmilExporter exporter = new SmilExporter();
-            string text = exporter.Export(this);
-            return text;
+            return new SmilExporter().Export(this);
         }
 
         public string ToAveaText()
         {
-            SmilExporter exporter = new SmilExporter();
-            string text = exporter.ExportAvea(this);
-            return text;
+            return new SmilExporter().ExportAvea(this);
 
         }
 

@@ -4,7 +4,6 @@ using System.Web.UI.WebControls;
 using System.Drawing.Imaging;
 
 using GARMENIA.App.Client.MMS.Web.UI;
-using GARMENIA.App.Client.MMS.Web;
 
 namespace GARMENIA.MMS.Smil
 {

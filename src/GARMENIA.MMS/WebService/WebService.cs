@@ -577,9 +577,7 @@ namespace GARMENIA
             if (message.SendDate.HasValue)
             {
                 var xmlSendDate = xmlPacket.CreateElement("sendDate");
-                var value = message.SendDate.Value;
-                value = value.ToUniversalTime();
-                xmlSendDate.InnerText = value.ToString("yyyy-MM-dd HH:mm:ss");
+                xmlSendDate.InnerText = message.SendDate.Value.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss");
                 xmlSubmit.AppendChild(xmlSendDate);
             }
 

@@ -230,7 +230,7 @@ namespace GARMENIA.MMS.Smil.Codecs
                                     else
                                     {
                                         // If last octet of data is tab or space treat it as needs conversion to '=hex' 
-                                        result.Write( System.Text.Encoding.ASCII.GetBytes( string.Format("={0:X2}",peeked) ),0,3);
+                                        result.Write( Encoding.ASCII.GetBytes( string.Format("={0:X2}",peeked) ),0,3);
                                         lineLen += 2;
                                     }
 								}
@@ -311,7 +311,7 @@ namespace GARMENIA.MMS.Smil.Codecs
 
 								if (IsOneOf(one,HEXCHAR_BYTES) && IsOneOf(two,HEXCHAR_BYTES))
 								{
-									retVal.WriteByte(System.Convert.ToByte(Encoding.ASCII.GetString(new byte[]{one,two}),16));
+									retVal.WriteByte(Convert.ToByte(Encoding.ASCII.GetString(new byte[]{one,two}),16));
 								}
 							}							
 						}
