@@ -8,7 +8,7 @@ using Xunit;
 namespace GARMENIA.MMS.Tests
 {
     /// <summary>
-    /// Jobs that talk to the gateway, run against its stand-in on a free 127.0.0.1 port.
+    /// Calls that talk to the gateway, run against its stand-in on a free 127.0.0.1 port.
     /// </summary>
     [CollectionDefinition("Gateway", DisableParallelization = true)]
     public class GatewayCollection
