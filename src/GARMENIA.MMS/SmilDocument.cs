@@ -6,6 +6,7 @@ using GARMENIA.MMS.Mime;
 using GARMENIA.MMS.Enums;
 using System.Xml;
 using System.IO;
+using System.Security;
 using System.Net.Mail;
 using System.Drawing;
 using GARMENIA.MMS.Utils;
@@ -339,20 +340,20 @@ namespace GARMENIA.MMS
                 case "gif": return "image/gif";
                 case "jpeg": return "image/jpeg";
                 case "pjpeg": return "image/pjpeg";
-                case "jpg": return "image/jpg";
+                case "jpg": return "image/jpeg";
                 case "jp2": return "image/jp2";
                 case "wbmp": return "image/vnd.wap.wbmp";
                 case "png": return "image/png";
                 case "bmp": return "image/bmp";
                 case "tiff": return "image/tiff";
-                case "tif": return "image/tif";
+                case "tif": return "image/tiff";
                 case "webp": return "image/webp";
 
                 //a video
                 case "3gpp": return "video/3gpp";
-                case "3gp": return "video/3gp";
+                case "3gp": return "video/3gpp";
                 case "mp4": return "video/mp4";
-                case "mpg": return "video/mpg";
+                case "mpg": return "video/mpeg";
                 case "mpeg": return "video/mpeg";
                 case "h263": return "video/H.263";
                 case "webm": return "video/webm";
@@ -395,15 +396,17 @@ namespace GARMENIA.MMS
             foreach (var slide in this.slideList)
             {
                 byte[] bytes = File.ReadAllBytes(slide.FileNameFull);
-                string videoMimeSubType = GetVideoMimeSubType(Path.GetExtension(slide.FileNameFull));
+                bool isImage = slide.slideType == ESmilSlideType.Image;
+                string objectName = isImage ? "imageObject" : "videoObject";
+                string mimeSubType = isImage ? FindFileMimeType(slide.FileNameFull).Split('/')[1] : GetVideoMimeSubType(Path.GetExtension(slide.FileNameFull));
                 aveaMMSText.Append("<typ:slide duration=\"" + slide.Duration + "\">\r\n" +
 
-                                            "                                    <typ:videoObject>\r\n" +
-                                                "                                        <typ:filename>" + Path.GetFileName(slide.FileNameFull) + "</typ:filename>\r\n" +
+                                            "                                    <typ:" + objectName + ">\r\n" +
+                                                "                                        <typ:filename>" + SecurityElement.Escape(Path.GetFileName(slide.FileNameFull)) + "</typ:filename>\r\n" +
                                                 "                                        <typ:size>" + bytes.Length + "</typ:size>\r\n" +
                                                 "                                        <typ:binaryContent>" + Convert.ToBase64String(bytes, Base64FormattingOptions.None) + "</typ:binaryContent> \r\n" +
-                                                "                                        <typ:mimeSubType>" + videoMimeSubType + "</typ:mimeSubType>\r\n" +
-                                            "                                    </typ:videoObject>\r\n" +
+                                                "                                        <typ:mimeSubType>" + mimeSubType + "</typ:mimeSubType>\r\n" +
+                                            "                                    </typ:" + objectName + ">\r\n" +
 
                                         "                                </typ:slide>");
             }
@@ -420,7 +423,7 @@ namespace GARMENIA.MMS
                     return "mp4";
             }
 
-            return "";
+            return FindFileMimeType(extension).Split('/')[1];
         }
         #endregion
     }

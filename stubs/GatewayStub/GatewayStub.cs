@@ -28,6 +28,7 @@ namespace GARMENIA.Stubs
         private readonly string m_Number;
         private readonly Dictionary<string, StoredMessage> m_Sent = new Dictionary<string, StoredMessage>();
         private readonly List<StoredMessage> m_Inbox = new List<StoredMessage>();
+        private readonly HashSet<string> m_Sessions = new HashSet<string>();
         private int m_LastId;
 
         /// <summary>
@@ -72,14 +73,17 @@ namespace GARMENIA.Stubs
             catch (Exception) { return Error(1, "Malformed packet"); }
 
             var auth = packet.Element("header")?.Element("auth");
-            if ((string)auth?.Attribute("userName") != m_Username || (string)auth?.Attribute("password") != m_Password)
+            var session = (string)auth?.Attribute("sessionId");
+            if (session != null ? !m_Sessions.Contains(session) : (string)auth?.Attribute("userName") != m_Username || (string)auth?.Attribute("password") != m_Password)
                 return Error(2, "Invalid user name or password");
 
             var command = packet.Element("body")?.Elements().FirstOrDefault();
             switch (command?.Name.LocalName)
             {
                 case "openSession":
-                    return Ok(new XElement("sessionId", Guid.NewGuid().ToString("N")));
+                    session = Guid.NewGuid().ToString("N");
+                    m_Sessions.Add(session);
+                    return Ok(new XElement("sessionId", session));
                 case "getAccountInfo":
                     return Ok(new XElement("accountInfo",
                         new XElement("userName", m_Username),

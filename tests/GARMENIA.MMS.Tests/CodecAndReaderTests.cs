@@ -43,6 +43,7 @@ namespace GARMENIA.MMS.Tests
             Assert.Equal("last=09", lines[3]);
             Assert.Equal(text, quotedPrintable.Decode(encoded));
             Assert.Equal("x=", Encoding.ASCII.GetString(quotedPrintable.Decode("x=")));
+            Assert.Equal("1=one, =4", Encoding.ASCII.GetString(quotedPrintable.Decode("1=one, =4")));
         }
 
         [Fact]

@@ -39,6 +39,7 @@ namespace GARMENIA.MMS.Tests
             m_Service.Username = "user";
             m_Service.Password = "secret";
             m_Service.ThrowExceptions = true;
+            m_Service.AuthMethod = WebService.AuthMethodType.Plain;
         }
 
         public void Dispose()
@@ -56,9 +57,12 @@ namespace GARMENIA.MMS.Tests
         [Fact]
         public void SendReturnsOneMessageIdPerRecipient()
         {
-            var sent = Message("Hello", Own, Other).Send(m_Uri, "user", "secret");
+            var message = Message("Hello", Own, Other);
+            var sent = message.Send(m_Uri, "user", "secret");
 
             Assert.Equal(new[] { "1", "2" }, sent.MessageIds);
+            sent.Recipients.Add("905550000003");
+            Assert.Equal(new[] { Own, Other }, message.Recipients);
             Assert.Null(sent.PacketError);
             Assert.Equal(new[] { "3" }, m_Service.SendMessage(Message("Again", Other)).MessageIds);
         }
@@ -105,6 +109,12 @@ namespace GARMENIA.MMS.Tests
         {
             Assert.True(m_Service.OpenSession("user", "secret"));
             Assert.False(string.IsNullOrEmpty(m_Service.SessionID));
+
+            m_Service.AuthMethod = WebService.AuthMethodType.Session;
+            m_Service.Password = "wrong";
+            Assert.Equal("user", m_Service.GetAccountInfo()["userName"]);
+            Assert.Single(Message("Hello", Own).Send().MessageIds);
+            Assert.Throws<Exception>(() => Message("Hello", Own).Send(WebService.AuthMethodType.Session, "other", "secret"));
         }
 
         [Fact]
@@ -150,6 +160,8 @@ namespace GARMENIA.MMS.Tests
             Assert.Equal("Second", m_Service.GetMessage().Subject);
             m_Service.MoveNextMessage();
             Assert.True(m_Service.GetMessage().IsEmpty);
+            Assert.Equal(new DateTime(2026, 12, 12, 10, 30, 0), new WebService.GetMessageReply("<packet version=\"1.0\" type=\"ok\"><getMessage><message><id>1</id><from/><to/>" +
+                "<date>2026-12-12T10:30:00</date><type/><subject/><content/></message></getMessage></packet>").Date);
         }
     }
 }

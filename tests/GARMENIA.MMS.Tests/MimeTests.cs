@@ -19,6 +19,7 @@ namespace GARMENIA.MMS.Tests
             var message = new MmsMessage { Smil = "<smil><body><par><img src=\"photo.png\"/></par></body></smil>" };
             message.AddAttachment(TestFiles.Write("photo.png", image), "image/png", ETransferEncodingTypes.Base64);
             message.AddAttachment("hello.txt", "text/plain", ETransferEncodingTypes.SevenBit, Encoding.ASCII.GetBytes("Hello"));
+            Assert.Equal(0, message.Length);
 
             message.Compile();
 

@@ -50,6 +50,8 @@ namespace GARMENIA.MMS.Tests
         {
             var document = new SmilDocument();
             document.AddVideoSlide(TestFiles.Write("clip.mp4", m_Video), 5000);
+            document.AddImageSlide(TestFiles.Write("photo & logo.jpg", m_Image), 3000);
+            document.AddVideoSlide(TestFiles.Write("clip.MPEG", m_Video), 4000);
 
             var text = document.BuildAveaMMSText();
 
@@ -58,6 +60,9 @@ namespace GARMENIA.MMS.Tests
             Assert.Contains("<typ:size>12</typ:size>", text);
             Assert.Contains("<typ:binaryContent>" + Convert.ToBase64String(m_Video) + "</typ:binaryContent>", text);
             Assert.Contains("<typ:mimeSubType>mp4</typ:mimeSubType>", text);
+            Assert.Contains("<typ:imageObject>\r\n" + new string(' ', 40) + "<typ:filename>photo &amp; logo.jpg</typ:filename>", text);
+            Assert.Contains("<typ:mimeSubType>jpeg</typ:mimeSubType>\r\n" + new string(' ', 36) + "</typ:imageObject>", text);
+            Assert.Contains("<typ:mimeSubType>mpeg</typ:mimeSubType>", text);
             Assert.EndsWith("</typ:slide>", text);
         }
 

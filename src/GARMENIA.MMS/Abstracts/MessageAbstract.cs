@@ -38,7 +38,9 @@ namespace GARMENIA
 
         public Object Clone()
         {
-            return MemberwiseClone();
+            var clone = (MessageAbstract<T>)MemberwiseClone();
+            clone.m_Recipients = m_Recipients == null ? null : new List<String>(m_Recipients);
+            return clone;
         }
 
         public virtual void Compile()

@@ -13,7 +13,7 @@ namespace GARMENIA
 
         public override string Message { get; set; }
 
-        public override int Length { get { return Message.Length; } }
+        public override int Length { get { return Message == null ? 0 : Message.Length; } }
 
         public string Smil { get; set; }
 

@@ -211,7 +211,9 @@ namespace GARMENIA
                 m_MessageID = XmlDocument.SelectSingleNode("/packet/getMessage/message/id").InnerText;
                 m_From = XmlDocument.SelectSingleNode("/packet/getMessage/message/from").InnerText;
                 m_To = XmlDocument.SelectSingleNode("/packet/getMessage/message/to").InnerText;
-                DateTime.TryParseExact(XmlDocument.SelectSingleNode("/packet/getMessage/message/date").InnerText, "yyyy-MM-dd HH:mm:ss", DateTimeFormatInfo.InvariantInfo, DateTimeStyles.None, out m_Date);
+                var rawDate = XmlDocument.SelectSingleNode("/packet/getMessage/message/date").InnerText;
+                if (!DateTime.TryParseExact(rawDate, "yyyy-MM-dd HH:mm:ss", DateTimeFormatInfo.InvariantInfo, DateTimeStyles.None, out m_Date))
+                    m_Date = DateTime.Parse(rawDate, DateTimeFormatInfo.InvariantInfo);
                 m_Type = XmlDocument.SelectSingleNode("/packet/getMessage/message/type").InnerText;
                 m_Subject = XmlDocument.SelectSingleNode("/packet/getMessage/message/subject").InnerText;
                 m_Content = XmlDocument.SelectSingleNode("/packet/getMessage/message/content").InnerText;
@@ -302,7 +304,7 @@ namespace GARMENIA
         public String Username
         {
             get { return m_Username; }
-            set { m_Username = value; }
+            set { if (value != m_Username) m_SessionID = null; m_Username = value; }
         }
 
         public String Password
@@ -444,7 +446,7 @@ namespace GARMENIA
 
         public GetAccountInfoIndexer GetAccountInfo()
         {
-            var xmlPacket = PreparePacketHeader(true);
+            var xmlPacket = PreparePacketHeader();
             if (xmlPacket.DocumentElement == null)
                 return null;
 
@@ -464,7 +466,7 @@ namespace GARMENIA
 
         public GetStatusReply GetStatus(String[] messageIds)
         {
-            var xmlPacket = PreparePacketHeader(true);
+            var xmlPacket = PreparePacketHeader();
             if (xmlPacket.DocumentElement == null)
                 return null;
 
@@ -496,7 +498,7 @@ namespace GARMENIA
 
         public GetMessageReply GetMessage()
         {
-            var xmlPacket = PreparePacketHeader(true);
+            var xmlPacket = PreparePacketHeader();
             if (xmlPacket.DocumentElement == null)
                 return null;
 
@@ -516,7 +518,7 @@ namespace GARMENIA
 
         public PacketReply MoveNextMessage()
         {
-            var xmlPacket = PreparePacketHeader(true);
+            var xmlPacket = PreparePacketHeader();
             if (xmlPacket.DocumentElement == null)
                 return null;
 
@@ -543,7 +545,7 @@ namespace GARMENIA
         {
             message.Compile();
 
-            var xmlPacket = PreparePacketHeader(true);
+            var xmlPacket = PreparePacketHeader();
             if (xmlPacket.DocumentElement == null)
                 return null;
 

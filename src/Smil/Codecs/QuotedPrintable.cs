@@ -312,8 +312,13 @@ namespace GARMENIA.MMS.Smil.Codecs
 								if (IsOneOf(one,HEXCHAR_BYTES) && IsOneOf(two,HEXCHAR_BYTES))
 								{
 									retVal.WriteByte(Convert.ToByte(Encoding.ASCII.GetString(new byte[]{one,two}),16));
+									continue;
 								}
+								reader.UnGet();
 							}							
+							// Not an encoded byte: the '=' is kept and the characters after it are read again as they are.
+							reader.UnGet();
+							retVal.WriteByte(currentValue);
 						}
 						else
 						{
